@@ -1,6 +1,5 @@
 using System;
 using System.Threading.Tasks;
-using HomeScoutingXF.Models;
 using Xamarin.Forms;
 using Microsoft.AppCenter.Analytics;
 using Microsoft.AppCenter.Crashes;
@@ -15,6 +14,7 @@ namespace EvriTo.Views
         public ForgotPasswordPage()
         {
             InitializeComponent();
+            SetupFocusedHandlers();
             // The page binds to the shared app view model, so text and error state carry over
             // between visits to this page.
             this.BindingContext = App.telmelinAppViewModel;
@@ -33,7 +33,7 @@ namespace EvriTo.Views
             App.telmelinAppViewModel.ForgotPasswordErrorMessage = "";
         }
 
-        async Task BtnResetPassword_Clicked(object sender, EventArgs e)
+        async void BtnResetPassword_Clicked(object sender, EventArgs e)
         {
 
             //Verify for internet connection

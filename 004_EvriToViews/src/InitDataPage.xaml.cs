@@ -15,7 +15,7 @@ using Newtonsoft.Json;
 using AnalyticsDAL;
 using SmartLinksDAL;
 using CRMEntityDAL;
-using VipCodeDAL;
+using VipCodesDAL;
 using CommonDTO;
 
 using LanbeZo.Helpers;
@@ -47,7 +47,7 @@ namespace EvriTo.Views
                 /* INIT DATA */
                 if (branchIOInitData != null)
                 {
-                    App.telmelinAppViewModel.ShowHomeScoutLoadingImage = branchIOInitData.CameFromBranchLink;
+                    App.telmelinAppViewModel.ShowSyveNexLoadingImage = branchIOInitData.CameFromBranchLink;
 
                     App.telmelinAppViewModel.IsBusy = true;
 
@@ -246,7 +246,7 @@ namespace EvriTo.Views
                 {
                     // With no link data, nothing is restored or navigated and the page stays as it
                     // is.
-                    App.telmelinAppViewModel.ShowHomeScoutLoadingImage = false;
+                    App.telmelinAppViewModel.ShowSyveNexLoadingImage = false;
                 }
             }
             catch (Exception ex)

@@ -47,7 +47,7 @@ namespace EvriTo.Views
             }
         }
 
-        async Task BtnSignInOut_Clicked(object sender, EventArgs e)
+        async void BtnSignInOut_Clicked(object sender, EventArgs e)
         {
             try
             {

@@ -1,5 +1,4 @@
 using System;
-using HomeScoutingXF.DataAccess.ViewModels;
 using Microsoft.AppCenter.Crashes;
 using Xamarin.Forms;
 

@@ -1,3 +1,4 @@
+using EvriTo.CustomLayouts;
 using Xamarin.Forms;
 
 namespace EvriTo.Views
@@ -12,5 +13,26 @@ namespace EvriTo.Views
         ContentPage oSignUpPP = new SignUpPrivacyPolicyView();
         ContentPage oSignInTOU = new SignInTOUView();
         ContentPage oSignInPP = new SignInPrivacyPolicyView();
+
+        // Assigned by the code-built InitializeComponent.
+        ScrollView scrollView;
+        Label lblLogin;
+        Label lblCreateAccount;
+        StackLayout stackLogin;
+        Entry eSignIn_UserNameEmail;
+        Entry eSignIn_Password;
+        Button btnSignIn;
+        Label lblSignIn_ForgotPassword;
+        StackLayout stackCreateAccount;
+        Entry eSignUp_VipCode;
+        Button btnVipCode;
+        Entry eSignUp_FirstName;
+        Entry eSignUp_LastName;
+        Entry eSignUp_Phone;
+        Entry eSignUp_Email;
+        Entry eSignUp_Password;
+        WrapLayout wlSignIn_TOU_UA_1;
+        Button btnSignUp;
+        WrapLayout wlSignIn_TOU_UA_2;
     }
 }

@@ -1,6 +1,6 @@
 using System;
 using System.Threading.Tasks;
-using HomeScoutingXF.CustomLayouts;
+using EvriTo.CustomLayouts;
 using Microsoft.AppCenter.Analytics;
 using Microsoft.AppCenter.Crashes;
 using Plugin.Connectivity;
@@ -94,7 +94,7 @@ namespace EvriTo.Views
             eSignUp_VipCode.Focused += SignUp_VipCode_Entry_Focused;
         }
 
-        private async Task BtnVipCode_Clicked(object sender, EventArgs e)
+        private async void BtnVipCode_Clicked(object sender, EventArgs e)
         {
             if (!CrossConnectivity.Current.IsConnected)
             {
@@ -291,7 +291,7 @@ namespace EvriTo.Views
             }
         }
 
-        private async Task BtnSignIn_Clicked(object sender, EventArgs e)
+        private async void BtnSignIn_Clicked(object sender, EventArgs e)
         {
             if (!CrossConnectivity.Current.IsConnected)
             {
@@ -374,7 +374,7 @@ namespace EvriTo.Views
             return isValid;
         }
 
-        private async Task BtnSignUp_Clicked(object sender, EventArgs e)
+        private async void BtnSignUp_Clicked(object sender, EventArgs e)
         {
             // The button is disabled before the connectivity check, so the offline path has to
             // re-enable it itself before returning.

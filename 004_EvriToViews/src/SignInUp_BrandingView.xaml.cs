@@ -1,4 +1,3 @@
-using HomeScoutingXF.DataBinding.Models;
 using Xamarin.Forms;
 
 namespace EvriTo.Views

@@ -1,6 +1,6 @@
 using CRMEntityDAL;
 using CRMEntityDTO;
-using HomeScoutingXF.Renderers;
+using EvriTo.Renderers;
 using Microsoft.AppCenter.Crashes;
 using Newtonsoft.Json;
 using Plugin.Connectivity;
