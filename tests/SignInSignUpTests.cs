@@ -58,9 +58,12 @@ namespace Tests
         {
             LaunchToSignIn();
             Command("tap Login");
+            // The page's connectivity alert waits 100 ms after the page is made, or the last alert.
+            System.Threading.Thread.Sleep(150);
             Command("offline");
-            Command("tap Log In");
             Until(() => Output.ToString().Contains("alert: No internet connection found: Please try again later."));
+            Command("tap Log In");
+            Until(() => Output.ToString().Split("alert: No internet connection found").Length == 3);
             Assert.False(Phone.Get(() => ViewModel.IsBusy));
         }
 
@@ -98,7 +101,8 @@ namespace Tests
             Assert.Equal("First Name should be 50 characters or less, Last Name should be 50 characters or less", Register(name51, name51, "ann@example.com", "password1", ""));
             Assert.Equal("Email is not valid", Register("Ann", "Lee", "ann.example.com", "password1", ""));
             Assert.Equal("Email should be 100 characters or less", Register("Ann", "Lee", new string('a', 95) + "@example.com", "password1", ""));
-            Assert.StartsWith("Password must:", Register("Ann", "Lee", "ann@example.com", "12345678", ""));
+            Assert.Equal("Password must: \n-Contain one lower case letter\n-Contain one upper case letter\n-Contain at least 8 characters\n-And be less than 50 characters",
+                Register("Ann", "Lee", "ann@example.com", "12345678", ""));
             Assert.Equal("Phone should be 10 or more digits", Register("Ann", "Lee", "ann@example.com", "password1", "(555) 123"));
 
             Run(() => ViewModel.PhoneNumberRequired = true);

@@ -20,9 +20,9 @@ namespace EvriTo.Views
 			InitializeComponent();
 		    CrossConnectivity.Current.ConnectivityChanged += (sender, args) =>
 		    {
-		        // The alert only runs when the last recorded check is less than 100 ms old and the
+		        // The alert only runs when the last recorded check is more than 100 ms old and the
 		        // device is offline. Each alert moves the recorded time forward.
-		        if (connectivityCheck > DateTime.Now.AddMilliseconds(-100) && !CrossConnectivity.Current.IsConnected)
+		        if (connectivityCheck < DateTime.Now.AddMilliseconds(-100) && !CrossConnectivity.Current.IsConnected)
 		        {
 		            connectivityCheck = DateTime.Now;
 		            DisplayAlert("No internet connection found", "Please try again later.", "OK");
@@ -531,7 +531,7 @@ namespace EvriTo.Views
                      App.telmelinAppViewModel.Password.Length < 8 ||
                      !lowerCaseLetterRegEx.IsMatch(App.telmelinAppViewModel.Password))
             {
-                errorMessage += "Password must: \n-Contain one lower case letter\n-Contain one upper case letter\n-Contain at least 8 characters\n-And be less than 50 characters ";
+                errorMessage += "Password must: \n-Contain one lower case letter\n-Contain one upper case letter\n-Contain at least 8 characters\n-And be less than 50 characters, ";
                 isValid = false;
             }
             // Phone is mandatory only when the view model asks for it. A number that is given is
