@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using EvriTo;
 using EvriTo.Views;
 using Host;
@@ -37,13 +38,15 @@ namespace Tests
         public void DeepLinkParametersReachInitDataPageAndRoutingEndsOnTheSignInPage()
         {
             Launch("https://links.example/promo?smart_link_id=7&l=L1&share=S1&team_id=3");
-            var data = Field<BranchIOInitData>(Phone.Get(() => Phone.App.MainPage), "branchIOInitData");
+            var initData = Phone.Get(() => Phone.App.MainPage);
+            var data = Field<BranchIOInitData>(initData, "branchIOInitData");
             Assert.Equal("7", data.SmartLinkId);
             Assert.Equal("L1", data.SessionListingID);
             Assert.Equal("S1", data.SessionShareAppId);
             Assert.Equal("3", data.TeamIdFromBranch);
             Assert.Equal("promo", data.SessionId);
             Assert.True(data.CameFromBranchLink);
+            Assert.True(Phone.Get(() => ((IElementController)initData).Descendants().OfType<Image>().Single().IsVisible));
             // A listing in the link opens the web app page.
             WaitForPage<TELMELINWebAppPage>();
 

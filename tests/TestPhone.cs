@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using Backend;
 using BranchXamarinSDK;
 using EvriTo;
 using EvriTo.ViewModels;
@@ -28,9 +29,16 @@ namespace Tests
 
         public static TELMELINAppViewModel ViewModel => App.telmelinAppViewModel;
 
-        public static void Launch(string link = null, string dataFile = null)
+        /// <summary>
+        /// The stand-in for the company's services of the last launch that asked for them.
+        /// </summary>
+        public static CompanyServices Services { get; private set; }
+
+        public static void Launch(string link = null, string dataFile = null, bool services = false)
         {
             Reset(typeof(App), typeof(InitDataPage), typeof(CrossSettings), typeof(CrossConnectivity), typeof(CrossPermissions), typeof(Branch));
+            Services?.Stop().Wait();
+            Services = services ? Phone.StartServices() : null;
             Output = new StringWriter();
             Phone.Out = TextWriter.Synchronized(Output);
             Phone.Init(dataFile ?? Path.Combine(Path.GetTempPath(), "evrito-" + Guid.NewGuid() + ".json"));
@@ -40,9 +48,9 @@ namespace Tests
         /// <summary>
         /// Launches the app with no link and waits for the sign-in page.
         /// </summary>
-        public static SignInSignUpPage LaunchToSignIn()
+        public static SignInSignUpPage LaunchToSignIn(bool services = false)
         {
-            Launch();
+            Launch(services: services);
             return WaitForPage<SignInSignUpPage>();
         }
 

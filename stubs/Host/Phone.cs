@@ -13,10 +13,12 @@ using System.Security.Cryptography;
 using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
+using Backend;
 using BranchXamarinSDK;
 using EvriTo;
 using EvriTo.Renderers;
 using EvriTo.CustomLayouts;
+using LanbeZo.Helpers;
 using Newtonsoft.Json;
 using Plugin.Connectivity;
 using Xamarin.Forms;
@@ -59,8 +61,13 @@ namespace Host
             Device.PlatformServices = new PlatformServices();
             DependencyService.Register<ISystemResourcesProvider, SystemResources>();
             DependencyService.Register<IDeserializer, PropertiesFile>();
+            // Only a page on screen can show an alert, as on the phone.
             MessagingCenter.Subscribe<Page, AlertArguments>(subscriber, Page.AlertSignalName, (page, args) =>
             {
+                if (!shownPages.Contains(page))
+                {
+                    return;
+                }
                 Out.WriteLine("alert: " + args.Title + ": " + args.Message);
                 args.SetResult(true);
             });
@@ -89,6 +96,20 @@ namespace Host
                 Branch.GetInstance().Link = link;
                 Branch.GetInstance().InitSession(App);
             });
+        }
+
+        /// <summary>
+        /// Starts the stand-in for the company's services on this machine, on a free port, and
+        /// points the app's service addresses at it.
+        /// </summary>
+        public static CompanyServices StartServices()
+        {
+            var services = CompanyServices.Start("http://127.0.0.1:0").Result;
+            Settings.CRMEntityAPI_URL = services.BaseAddress;
+            Settings.VipCodeAPI_URL = services.BaseAddress;
+            Settings.SmartLinkAPI_URL = services.BaseAddress;
+            Settings.AnalyticsAPI_URL = services.BaseAddress + "api/";
+            return services;
         }
 
         /// <summary>
@@ -159,7 +180,12 @@ namespace Host
             {
                 case "type":
                     var field = arg.Split('=', 2);
-                    var entry = Visible().OfType<Entry>().First(e => e.Placeholder == field[0].Trim());
+                    var entry = Visible().OfType<Entry>().FirstOrDefault(e => e.Placeholder == field[0].Trim());
+                    if (entry == null)
+                    {
+                        Out.WriteLine("no entry: " + field[0].Trim());
+                        break;
+                    }
                     Focus(entry);
                     entry.Text = field.Length > 1 ? field[1].Trim() : "";
                     break;
@@ -463,7 +489,7 @@ namespace Host
                 return await new HttpClient().GetStreamAsync(uri, cancellationToken);
             }
 
-            public IIsolatedStorageFile GetUserStoreForApplication() => throw new NotSupportedException();
+            public IIsolatedStorageFile GetUserStoreForApplication() => new AppStorage();
 
             public void OpenUriAction(Uri uri) => Out.WriteLine("open: " + uri);
 
@@ -500,6 +526,29 @@ namespace Host
             protected override void EnableTimer() => timer = new Timer(_ => Post(() => SendSignals()), null, 16, 16);
 
             protected override void DisableTimer() => timer?.Dispose();
+        }
+
+        /// <summary>
+        /// The app's own storage, as image caching uses it: a folder in the temporary folder.
+        /// </summary>
+        class AppStorage : IIsolatedStorageFile
+        {
+            static readonly string root = Path.Combine(Path.GetTempPath(), "evrito-storage");
+
+            public Task CreateDirectoryAsync(string path) => Task.FromResult(Directory.CreateDirectory(Path.Combine(root, path)));
+
+            public Task<bool> GetDirectoryExistsAsync(string path) => Task.FromResult(Directory.Exists(Path.Combine(root, path)));
+
+            public Task<bool> GetFileExistsAsync(string path) => Task.FromResult(File.Exists(Path.Combine(root, path)));
+
+            public Task<DateTimeOffset> GetLastWriteTimeAsync(string path) => Task.FromResult(new DateTimeOffset(File.GetLastWriteTimeUtc(Path.Combine(root, path))));
+
+            public Task<Stream> OpenFileAsync(string path, FileMode mode, FileAccess access) => OpenFileAsync(path, mode, access, FileShare.Read);
+
+            public Task<Stream> OpenFileAsync(string path, FileMode mode, FileAccess access, FileShare share)
+            {
+                return Task.FromResult<Stream>(new FileStream(Path.Combine(root, path), mode, access, share));
+            }
         }
 
         class SystemResources : ISystemResourcesProvider

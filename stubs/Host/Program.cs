@@ -12,6 +12,7 @@ for (var i = 0; i + 1 < args.Length; i += 2)
     if (args[i] == "--data") data = args[i + 1];
 }
 
+Phone.StartServices();
 Phone.Init(data);
 Phone.Launch(link);
 string line;
