@@ -88,9 +88,6 @@ namespace Tests
 
             Command("tap Settings");
             WaitForPage<SettingsPage>();
-            Command("type TELMELINWebApp_BaseURL = https://web.example/app/");
-            Command("tap Save");
-            Assert.Equal("https://web.example/app/", Settings.TELMELINWebApp_BaseURL);
             Command("back");
             WaitForPage<TELMELINWebAppPage>();
 
@@ -100,6 +97,21 @@ namespace Tests
             Command("tap Sign Out");
             WaitForPage<SignInSignUpPage>();
             Assert.False(Phone.Get(() => ViewModel.IsLoggedIn));
+        }
+
+        [Fact]
+        public void SettingsPageShowsAndSavesTheServiceAddresses()
+        {
+            LaunchToSignIn();
+            Run(() => Phone.App.MainPage = new NavigationPage(new SettingsPage()));
+            WaitForPage<SettingsPage>();
+            Assert.Contains("[CRMEntityAPI_URL] https://crmentityapi.example/", Phone.Get(Phone.Screen));
+            Assert.Contains("[AnalyticsAPI_URL] https://analyticsapi.example/api/", Phone.Get(Phone.Screen));
+
+            Command("type TELMELINWebApp_BaseURL = https://web.example/app/");
+            Command("type VipCodeAPI_URL = https://vip.example/");
+            Command("tap Save");
+            Assert.Equal(("https://web.example/app/", "https://vip.example/", "https://smartlinkapi.example/"), (Settings.TELMELINWebApp_BaseURL, Settings.VipCodeAPI_URL, Settings.SmartLinkAPI_URL));
         }
 
         [Fact]
