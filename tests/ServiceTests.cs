@@ -47,11 +47,6 @@ namespace Tests
             Command("tap Register");
         }
 
-        static int Count(string text)
-        {
-            return Output.ToString().Split(text).Length - 1;
-        }
-
         [Fact]
         public void StartUpRoutingAppliesTheSmartLinkOrTheLinkTeam()
         {

@@ -63,7 +63,7 @@ namespace Tests
             Command("offline");
             Until(() => Output.ToString().Contains("alert: No internet connection found: Please try again later."));
             Command("tap Log In");
-            Until(() => Output.ToString().Split("alert: No internet connection found").Length == 3);
+            Until(() => Count("alert: No internet connection found") == 2);
             Assert.False(Phone.Get(() => ViewModel.IsBusy));
         }
 

@@ -54,6 +54,14 @@ namespace Tests
             return WaitForPage<SignInSignUpPage>();
         }
 
+        /// <summary>
+        /// How many times the phone has printed the text.
+        /// </summary>
+        public static int Count(string text)
+        {
+            return Output.ToString().Split(text).Length - 1;
+        }
+
         public static T WaitForPage<T>() where T : Page
         {
             Assert.True(Phone.WaitFor(() => Phone.ShownPages.OfType<T>().Any()), "not shown: " + typeof(T).Name + "\n" + Phone.Get(Phone.Screen));

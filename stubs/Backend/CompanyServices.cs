@@ -125,9 +125,17 @@ namespace Backend
             return a != null && string.Equals(a, b, StringComparison.OrdinalIgnoreCase);
         }
 
+        /// <summary>
+        /// Whether the user goes by that user name or email.
+        /// </summary>
+        static bool Named(User user, string userNameOrEmail)
+        {
+            return Same(user.UserName, userNameOrEmail) || Same(user.Email, userNameOrEmail);
+        }
+
         User FindUser(string userNameOrEmail)
         {
-            return Store.Users.FirstOrDefault(u => Same(u.UserName, userNameOrEmail) || Same(u.Email, userNameOrEmail));
+            return Store.Users.FirstOrDefault(u => Named(u, userNameOrEmail));
         }
 
         static TeamDTO Describe(Team team)
@@ -137,7 +145,7 @@ namespace Backend
 
         TELMELINAuthenticationResponse Authenticate(TELMELINAuthenticationRequest request)
         {
-            var user = Store.Users.FirstOrDefault(u => (Same(u.UserName, request.UserName) || Same(u.Email, request.UserName))
+            var user = Store.Users.FirstOrDefault(u => Named(u, request.UserName)
                 && u.Password == request.Password
                 && (request.EntityRoleId == 0 || u.EntityRoleIds.Contains(request.EntityRoleId)));
             if (user == null)

@@ -418,7 +418,7 @@ namespace Host
         /// Gives every element of the page what its renderer would: it is platform enabled, a
         /// scroll finishes at once, and the page is laid out on the screen.
         /// </summary>
-        public static void Draw(Page page)
+        static void Draw(Page page)
         {
             foreach (var visual in new[] { page }.Concat(((IElementController)page).Descendants()).OfType<VisualElement>())
             {
