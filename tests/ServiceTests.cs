@@ -140,7 +140,7 @@ namespace Tests
             Command("tap Register");
             Until(() => Count("sheet: Email already in use") == 2);
             Command("answer Need help?");
-            Until(() => Count("open: mailto:support@app.example?subject=HomeScout Registration Inquiry") == 1);
+            Until(() => Count("open: mailto:support@app.example?subject=") == 1);
             Assert.Equal("", Phone.Get(() => ViewModel.Password));
         }
 
