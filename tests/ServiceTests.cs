@@ -101,6 +101,7 @@ namespace Tests
             Assert.Equal("UserName/Email, Password required", SignIn("", ""));
             Assert.Equal("Invalid userName/password", SignIn("ann@example.com", "wrong"));
             Assert.Equal("It looks like you have multiple user accounts. Please contact support.", SignIn("cat@example.com", "Password1"));
+            Assert.Equal("Something went wrong. Please contact support.", SignIn("fay@example.com", "Password1"));
             Assert.Equal("It looks like you have multiple teams. Please contact support.", SignIn("ben@example.com", "Password1"));
 
             LaunchToSignIn(services: true);

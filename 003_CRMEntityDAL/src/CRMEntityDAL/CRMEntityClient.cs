@@ -108,8 +108,8 @@ namespace CRMEntityDAL
 			if (authResponse.ErrorCode == 0)
 			{
 				// ErrorCode 0 is taken to mean TELMELINAuthentication is present; only its role id list
-				// is checked for null.
-				if (authResponse.TELMELINAuthentication.EntityRoleIds == null)
+				// is checked, for null or empty.
+				if (authResponse.TELMELINAuthentication.EntityRoleIds == null || authResponse.TELMELINAuthentication.EntityRoleIds.Count == 0)
 				{
 					telmelinAppViewModel.SignInErrorMessage = "Something went wrong. Please contact support.";
 					return false;
