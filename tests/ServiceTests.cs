@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Linq;
 using AnalyticsDAL;
 using EvriTo.Views;
@@ -71,6 +72,13 @@ namespace Tests
             Launch("https://links.example/t?team_id=2", services: true);
             WaitForPage<SignInSignUpPage>();
             Assert.Equal((2L, true, false, "Lena"), Phone.Get(() => (ViewModel.TeamId, ViewModel.RegistrationRequired, ViewModel.PhoneNumberRequired, ViewModel.LoanOfficerFirstName)));
+
+            // Saved with a smart link and no team: the team comes back from the saved link.
+            var dataFile = Path.Combine(Path.GetTempPath(), "evrito-" + Guid.NewGuid() + ".json");
+            File.WriteAllText(dataFile, "{\"TELMELINAppViewModel\":\"{\\\"SmartLinkId\\\":\\\"1\\\"}\"}");
+            Launch(dataFile: dataFile, services: true);
+            WaitForPage<TELMELINWebAppPage>();
+            Assert.Equal((1L, "Alice"), Phone.Get(() => (ViewModel.TeamId, ViewModel.RealEstateAgentFirstName)));
         }
 
         [Fact]

@@ -98,15 +98,20 @@ namespace Tests
             var name51 = new string('a', 51);
 
             Assert.Equal("First Name required, Last Name required, UserName/Email required, Password required", Register("", "", "", "", ""));
-            Assert.Equal("First Name should be 50 characters or less, Last Name should be 50 characters or less", Register(name51, name51, "ann@example.com", "password1", ""));
-            Assert.Equal("Email is not valid", Register("Ann", "Lee", "ann.example.com", "password1", ""));
-            Assert.Equal("Email should be 100 characters or less", Register("Ann", "Lee", new string('a', 95) + "@example.com", "password1", ""));
+            Assert.Equal("First Name should be 50 characters or less, Last Name should be 50 characters or less", Register(name51, name51, "ann@example.com", "Password1", ""));
+            Assert.Equal("Email is not valid", Register("Ann", "Lee", "ann.example.com", "Password1", ""));
+            Assert.Equal("Email should be 100 characters or less", Register("Ann", "Lee", new string('a', 95) + "@example.com", "Password1", ""));
+            // A long name with no at-sign is refused at once.
+            var check = System.Threading.Tasks.Task.Run(() => Register("Ann", "Lee", new string('a', 40), "Password1", ""));
+            Assert.True(check.Wait(10000), "the email check did not end");
+            Assert.Equal("Email is not valid", check.Result);
+            // A one-letter name and a four-letter top-level domain make a valid email.
             Assert.Equal("Password must: \n-Contain one lower case letter\n-Contain one upper case letter\n-Contain at least 8 characters\n-And be less than 50 characters",
-                Register("Ann", "Lee", "ann@example.com", "12345678", ""));
-            Assert.Equal("Phone should be 10 or more digits", Register("Ann", "Lee", "ann@example.com", "password1", "(555) 123"));
+                Register("Ann", "Lee", "a@mail.example", "12345678", ""));
+            Assert.Equal("Phone should be 10 or more digits", Register("Ann", "Lee", "ann@example.com", "Password1", "(555) 123"));
 
             Run(() => ViewModel.PhoneNumberRequired = true);
-            Assert.Equal("Phone required", Register("Ann", "Lee", "ann@example.com", "password1", ""));
+            Assert.Equal("Phone required", Register("Ann", "Lee", "ann@example.com", "Password1", ""));
         }
     }
 }

@@ -32,6 +32,17 @@ namespace Tests
 
             Launch(dataFile: dataFile);
             Assert.Equal("Ann", Phone.Get(() => ViewModel.FirstName));
+
+            // Made again in the same process after a resume, the app starts as it did at first.
+            WaitForPage<SignInSignUpPage>();
+            Command("open https://links.example/a");
+            Phone.Launch(null);
+            WaitForPage<SignInSignUpPage>();
+
+            // A saved view model that cannot be read, and a link the deep-link service refuses.
+            File.WriteAllText(dataFile, "{\"TELMELINAppViewModel\":\"{\"}");
+            Launch("links.example/other", dataFile);
+            WaitForPage<SignInSignUpPage>();
         }
 
         [Fact]

@@ -79,10 +79,10 @@ namespace EvriTo.Views
             }
             catch (Exception ex)
             {
-                // The error is only logged; no message is shown to the user.
                 Crashes.TrackError(ex);
 
                 App.telmelinAppViewModel.IsBusy = false;
+                App.telmelinAppViewModel.ForgotPasswordErrorMessage = "Failed to send email.";
             }
         }
 

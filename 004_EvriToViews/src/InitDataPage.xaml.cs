@@ -75,7 +75,7 @@ namespace EvriTo.Views
                             {
                                 if(App.telmelinAppViewModel.TeamId == 0)
                                 {
-                                    await SmartLinkClient.SetValuesFromSmartLink(branchIOInitData.SmartLinkId, "", App.telmelinAppViewModel);
+                                    await SmartLinkClient.SetValuesFromSmartLink(App.telmelinAppViewModel.SmartLinkId, "", App.telmelinAppViewModel);
                                 }
                             }
                             else if(App.telmelinAppViewModel.TeamId > 0)
@@ -277,58 +277,62 @@ namespace EvriTo.Views
             if (!_sessionIsGettingCreated)
             {
                 _sessionIsGettingCreated = true;
-
-                /*reset the session guid when a new session is needed*/
-
-                if (!App.telmelinAppViewModel.IsAppUpdated)
+                try
                 {
-                    // This happens once per install or update. The empty GUID forces
-                    // CreateAnalyticsSession to open a new session, and the flag stops it from
-                    // repeating.
-                    App.telmelinAppViewModel.SessionGuid = Guid.Empty;
-                    App.telmelinAppViewModel.IsAppUpdated = true;
-                }
-                else if (!App.telmelinAppViewModel.SessionLastInteraction.HasValue)
-                {
-                    // With no recorded interaction there is nothing to resume, so a new session is
-                    // forced.
-                    App.telmelinAppViewModel.SessionGuid = Guid.Empty;
-                }
-                //if the last interaction is older than the session duration we create a new session
-                else if ((DateTime.Now - App.telmelinAppViewModel.SessionLastInteraction.Value).TotalMinutes >= sessionDurationMinutes)
-                {
-                    App.telmelinAppViewModel.SessionGuid = Guid.Empty;
-                }
+                    /*reset the session guid when a new session is needed*/
 
-                // The interaction time is stamped and saved before the network calls below, so the
-                // 60-minute window counts from this launch.
-                App.telmelinAppViewModel.SessionLastInteraction = DateTime.Now;
-                App.SaveTELMELINAppViewModel();
-
-                Guid currentUserId = Guid.NewGuid();
-
-                //Create or update UserAppGUID.
-                if (!App.telmelinAppViewModel.UserAppGUID.HasValue)//user first time in the app
-                {
-                    //create new guid, and save this to properties.
-                    App.telmelinAppViewModel.UserAppGUID = currentUserId;
-
-                    string eventName = "NEW userAppGUID App.xaml.cs";
-                    Dictionary<string, string> eventParams = new Dictionary<string, string>
+                    if (!App.telmelinAppViewModel.IsAppUpdated)
                     {
-                        { "userAppGuid", currentUserId.ToString()}
-                    };
-                    Analytics.TrackEvent(eventName, eventParams);
-                    await ConnectivityInsights.TrackEvents(currentUserId.ToString(), eventName);
+                        // This happens once per install or update. The empty GUID forces
+                        // CreateAnalyticsSession to open a new session, and the flag stops it from
+                        // repeating.
+                        App.telmelinAppViewModel.SessionGuid = Guid.Empty;
+                        App.telmelinAppViewModel.IsAppUpdated = true;
+                    }
+                    else if (!App.telmelinAppViewModel.SessionLastInteraction.HasValue)
+                    {
+                        // With no recorded interaction there is nothing to resume, so a new session is
+                        // forced.
+                        App.telmelinAppViewModel.SessionGuid = Guid.Empty;
+                    }
+                    //if the last interaction is older than the session duration we create a new session
+                    else if ((DateTime.Now - App.telmelinAppViewModel.SessionLastInteraction.Value).TotalMinutes >= sessionDurationMinutes)
+                    {
+                        App.telmelinAppViewModel.SessionGuid = Guid.Empty;
+                    }
+
+                    // The interaction time is stamped and saved before the network calls below, so the
+                    // 60-minute window counts from this launch.
+                    App.telmelinAppViewModel.SessionLastInteraction = DateTime.Now;
                     App.SaveTELMELINAppViewModel();
+
+                    Guid currentUserId = Guid.NewGuid();
+
+                    //Create or update UserAppGUID.
+                    if (!App.telmelinAppViewModel.UserAppGUID.HasValue)//user first time in the app
+                    {
+                        //create new guid, and save this to properties.
+                        App.telmelinAppViewModel.UserAppGUID = currentUserId;
+
+                        string eventName = "NEW userAppGUID App.xaml.cs";
+                        Dictionary<string, string> eventParams = new Dictionary<string, string>
+                        {
+                            { "userAppGuid", currentUserId.ToString()}
+                        };
+                        Analytics.TrackEvent(eventName, eventParams);
+                        await ConnectivityInsights.TrackEvents(currentUserId.ToString(), eventName);
+                        App.SaveTELMELINAppViewModel();
+                    }
+
+                    /* create a new analytics session if needed */
+                    await CreateAnalyticsSession();
                 }
-
-                /* create a new analytics session if needed */
-                await CreateAnalyticsSession();
-
-                // The flag is cleared only on this path, so the next launch or resume can check
-                // the session again.
-                _sessionIsGettingCreated = false;
+                finally
+                {
+                    // The flag is cleared on every path, a failed call included, so the next launch
+                    // or resume can check the session again.
+                    _sessionIsGettingCreated = false;
+                }
             }
         }
 

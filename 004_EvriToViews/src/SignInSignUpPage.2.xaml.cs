@@ -106,7 +106,7 @@ namespace EvriTo.Views
 			loginBar.SetBinding(BoxView.ColorProperty, "Selected_BarColor");
 			loginBar.SetBinding(VisualElement.IsVisibleProperty, "ShowSignInForm");
 			var loginBarTap = new TapGestureRecognizer();
-			loginBarTap.Tapped += LblCreateAccount_Tapped;
+			loginBarTap.Tapped += LblLogin_Tapped;
 			loginBar.GestureRecognizers.Add(loginBarTap);
 			tabGrid.Children.Add(loginBar);
 
@@ -122,7 +122,7 @@ namespace EvriTo.Views
 			createAccountBar.SetBinding(BoxView.ColorProperty, "Selected_BarColor");
 			createAccountBar.SetBinding(VisualElement.IsVisibleProperty, new Binding("ShowSignInForm", converter: negateConverter));
 			var createAccountBarTap = new TapGestureRecognizer();
-			createAccountBarTap.Tapped += LblLogin_Tapped;
+			createAccountBarTap.Tapped += LblCreateAccount_Tapped;
 			createAccountBar.GestureRecognizers.Add(createAccountBarTap);
 			tabGrid.Children.Add(createAccountBar);
 

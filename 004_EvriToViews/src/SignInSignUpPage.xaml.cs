@@ -40,8 +40,7 @@ namespace EvriTo.Views
         protected override async void OnAppearing()
         {
             // A fresh value is made on every appearance but stored only when none is set yet. The
-            // events below log this local value, which matches the stored one only when it was
-            // just assigned.
+            // events below log the stored value.
             var userAppGUID = Guid.NewGuid();
             if (!App.telmelinAppViewModel.UserAppGUID.HasValue || App.telmelinAppViewModel.UserAppGUID.Equals(Guid.Empty))
             {
@@ -63,7 +62,7 @@ namespace EvriTo.Views
             {
                 Analytics.TrackEvent("SignInSignUpPage_AskForVipCode",new System.Collections.Generic.Dictionary<string,string>
                 {
-                    { "userAppGuid", userAppGUID.ToString() }
+                    { "userAppGuid", App.telmelinAppViewModel.UserAppGUID.ToString() }
                 });
                 App.telmelinAppViewModel.AskForVipCode = true;
             }
@@ -71,7 +70,7 @@ namespace EvriTo.Views
             {
                 Analytics.TrackEvent("SignInSignUpPage_DO_NOT_AskForVipCode",new System.Collections.Generic.Dictionary<string,string>
                 {
-                    { "userAppGuid", userAppGUID.ToString() }
+                    { "userAppGuid", App.telmelinAppViewModel.UserAppGUID.ToString() }
                 });
                 App.telmelinAppViewModel.AskForVipCode = false;
             }
@@ -499,7 +498,9 @@ namespace EvriTo.Views
             {   
                 //Strip white spaces before verifying
                 App.telmelinAppViewModel.Email = App.telmelinAppViewModel.Email.Trim();
-                string regexEmaiPatternl = "^\\w+([!#$%&'*+\\-/=?^_`{|}~\\w]+\\.?[!#$%&'*+\\-/=?^_`{|}~\\w]+)*\\w+@\\w+([\\.-]?\\w+)*(\\.\\w{2,3})+$";
+                // Each repeated part starts with a character the part before it cannot take, so a
+                // failed match does not try every way of splitting the text.
+                string regexEmaiPatternl = "^\\w+(([!#$%&'*+\\-/=?^`{|}~]|\\.(?!\\.))+\\w+)*@\\w+([\\.-]\\w+)*\\.\\w{2,}$";
                 var email = App.telmelinAppViewModel.Email;
                 var emailRegEx1 = new System.Text.RegularExpressions.Regex(regexEmaiPatternl);
                 var matchResult = emailRegEx1.Match(email);
@@ -520,8 +521,8 @@ namespace EvriTo.Views
                     App.telmelinAppViewModel.UserName = App.telmelinAppViewModel.Email;
                  }
             }
-            // This accepts any letter of either case. It only requires that one letter is present.
-            System.Text.RegularExpressions.Regex lowerCaseLetterRegEx = new System.Text.RegularExpressions.Regex(@"[a-zA-Z]");
+            System.Text.RegularExpressions.Regex lowerCaseLetterRegEx = new System.Text.RegularExpressions.Regex(@"[a-z]");
+            System.Text.RegularExpressions.Regex upperCaseLetterRegEx = new System.Text.RegularExpressions.Regex(@"[A-Z]");
             if (String.IsNullOrEmpty(App.telmelinAppViewModel.Password))
             {
                 errorMessage += "Password required, ";
@@ -529,7 +530,8 @@ namespace EvriTo.Views
             }
             else if (App.telmelinAppViewModel.Password.Length > 50 || 
                      App.telmelinAppViewModel.Password.Length < 8 ||
-                     !lowerCaseLetterRegEx.IsMatch(App.telmelinAppViewModel.Password))
+                     !lowerCaseLetterRegEx.IsMatch(App.telmelinAppViewModel.Password) ||
+                     !upperCaseLetterRegEx.IsMatch(App.telmelinAppViewModel.Password))
             {
                 errorMessage += "Password must: \n-Contain one lower case letter\n-Contain one upper case letter\n-Contain at least 8 characters\n-And be less than 50 characters, ";
                 isValid = false;

@@ -89,6 +89,7 @@ namespace EvriTo
         {
 
             constructorDone = false;
+            cameFromOnResume = false;
             try
             {
                 InitializeComponent();
@@ -113,7 +114,8 @@ namespace EvriTo
             }
             catch (Exception)
             {
-
+                // A stored view model that cannot be read still leaves the app a page to start from.
+                MainPage = new InitDataPage(_branchIOInitData);
             }
         }
 
@@ -196,7 +198,8 @@ namespace EvriTo
 
         private static BranchIOInitData _branchIOInitData;
         /// <summary>
-        /// Static and set only in OnResume, so it outlives a new App instance in the same process.
+        /// Static, set in OnResume and cleared by the constructor, so a new App instance in the same
+        /// process starts as a fresh launch.
         /// </summary>
         private static Boolean cameFromOnResume;
 
