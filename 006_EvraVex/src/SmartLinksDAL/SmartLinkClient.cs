@@ -21,8 +21,8 @@ namespace SmartLinksDAL
     public class SmartLinkClient
     {
         /// <summary>
-        /// Any non-success status returns an empty response whose ErrorCode is 0 and whose Team and
-        /// SmartLink are null, so callers must not assume those are set.
+        /// Any non-success status returns error 7002 with the status in its message, and null Team
+        /// and SmartLink.
         /// </summary>
         static async Task<GetSmartLinkResponse> GetSmartLink(SmartLinkRequest request)
         {
@@ -42,6 +42,10 @@ namespace SmartLinksDAL
                     // A success body of "null" deserializes to null, which the caller dereferences
                     // without a check.
                     GetSmartLinkResponse = JsonConvert.DeserializeObject<GetSmartLinkResponse>(await response.Content.ReadAsStringAsync());
+                }
+                else
+                {
+                    GetSmartLinkResponse = new GetSmartLinkResponse() { ErrorCode = 7002, ErrorMessage = "Server error:" + response.StatusCode };
                 }
             }
 
@@ -71,8 +75,6 @@ namespace SmartLinksDAL
                 };
                 GetSmartLinkResponse smartLinkResponse = await GetSmartLink(request);
                 // Team status 5 is treated like an error code and takes the "Invalid Code" path.
-                // An empty failed response reaches Team.Status with Team null and throws into the
-                // catch.
                 if (smartLinkResponse.ErrorCode == 0 && smartLinkResponse.Team.Status != 5)
                 {
                     telmelinAppViewModel.SmartLinkId = smartLinkResponse.SmartLink.SmartLinkId.ToString();
