@@ -1,4 +1,3 @@
-using System;
 using System.IO;
 using System.Linq;
 using AnalyticsDAL;
@@ -74,7 +73,7 @@ namespace Tests
             Assert.Equal((2L, true, false, "Lena"), Phone.Get(() => (ViewModel.TeamId, ViewModel.RegistrationRequired, ViewModel.PhoneNumberRequired, ViewModel.LoanOfficerFirstName)));
 
             // Saved with a smart link and no team: the team comes back from the saved link.
-            var dataFile = Path.Combine(Path.GetTempPath(), "evrito-" + Guid.NewGuid() + ".json");
+            var dataFile = NewDataFile();
             File.WriteAllText(dataFile, "{\"TELMELINAppViewModel\":\"{\\\"SmartLinkId\\\":\\\"1\\\"}\"}");
             Launch(dataFile: dataFile, services: true);
             WaitForPage<TELMELINWebAppPage>();

@@ -15,7 +15,7 @@ namespace Tests
         [Fact]
         public void LaunchStartsOnInitDataPageAndRestoresTheSavedViewModel()
         {
-            var dataFile = Path.Combine(Path.GetTempPath(), "evrito-" + Guid.NewGuid() + ".json");
+            var dataFile = NewDataFile();
             var errors = new StringWriter();
             Console.SetError(errors);
             Launch(dataFile: dataFile);

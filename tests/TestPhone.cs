@@ -41,8 +41,16 @@ namespace Tests
             Services = services ? Phone.StartServices() : null;
             Output = new StringWriter();
             Phone.Out = TextWriter.Synchronized(Output);
-            Phone.Init(dataFile ?? Path.Combine(Path.GetTempPath(), "evrito-" + Guid.NewGuid() + ".json"));
+            Phone.Init(dataFile ?? NewDataFile());
             Phone.Launch(link);
+        }
+
+        /// <summary>
+        /// A properties file of its own, as a new phone has.
+        /// </summary>
+        public static string NewDataFile()
+        {
+            return Path.Combine(Path.GetTempPath(), "evrito-" + Guid.NewGuid() + ".json");
         }
 
         /// <summary>
