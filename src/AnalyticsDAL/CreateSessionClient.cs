@@ -70,7 +70,7 @@ namespace AnalyticsDAL
                     CreateSessionRequest createSessionRequest = new CreateSessionRequest()
                     {
                         UserAppGUID = userAppGUID,
-                        ApplicationGUID = new Guid("00000000-0000-0000-0000-000000000000"),
+                        ApplicationGUID = Guid.Empty,
                         AppVersionId = Settings.Session_AppVersion
 
                     };

@@ -22,7 +22,7 @@ namespace CRMEntityDAL
     /// </summary>
     public class CRMEntityClient
     {
-		private const long UndefinedAgentEntityRoleId = 34594;
+		public const long UndefinedAgentEntityRoleId = 34594;
 
 		/// <summary>
 		/// Never throws to the caller: ErrorCode 0 means the body was parsed, 7002 a non-success

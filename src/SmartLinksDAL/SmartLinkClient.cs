@@ -1,4 +1,5 @@
 using CommonDTO;
+using CRMEntityDAL;
 using EvriTo.ViewModels;
 using LanbeZo.Helpers;
 using EvraVex;
@@ -12,6 +13,7 @@ using System.Net.Http;
 using System.Net.Http.Headers;
 using System.Text;
 using System.Threading.Tasks;
+using TELMELINVipCodeDTO;
 namespace SmartLinksDAL
 {
     /// <summary>
@@ -74,8 +76,8 @@ namespace SmartLinksDAL
                     Alias = alias
                 };
                 GetSmartLinkResponse smartLinkResponse = await GetSmartLink(request);
-                // Team status 5 is treated like an error code and takes the "Invalid Code" path.
-                if (smartLinkResponse.ErrorCode == 0 && smartLinkResponse.Team.Status != 5)
+                // A deleted team is treated like an error code and takes the "Invalid Code" path.
+                if (smartLinkResponse.ErrorCode == 0 && smartLinkResponse.Team.Status != (int)VipCodeRelationshipStatus.Deleted)
                 {
                     telmelinAppViewModel.SmartLinkId = smartLinkResponse.SmartLink.SmartLinkId.ToString();
                     if (smartLinkResponse.SmartLink.VipCodeId != null)
@@ -170,7 +172,7 @@ namespace SmartLinksDAL
             List<string> imageUrls = new List<string>();
 
             //brand user with main REA if main REA set
-            if (mainREA != null && mainREA.EntityRoleId != 34594)
+            if (mainREA != null && mainREA.EntityRoleId != CRMEntityClient.UndefinedAgentEntityRoleId)
             {
                 imageUrls.Add(mainREA.PhotoURL);
             }

@@ -9,6 +9,7 @@ using System.Linq;
 using Microsoft.AppCenter.Crashes;
 using Microsoft.AppCenter.Analytics;
 using CommonDTO;
+using CRMEntityDAL;
 using TELMELINVipCodeDTO;
 using LanbeZo.Helpers;
 using EvriTo.ViewModels;
@@ -156,7 +157,7 @@ namespace VipCodesDAL
         {
             List<string> brandingImagePaths = new List<string>();
             // An agent with this role id gets names but no photo slot, so later photos move up.
-            if (mainREA != null && mainREA.EntityRoleId != 34594L)
+            if (mainREA != null && mainREA.EntityRoleId != CRMEntityClient.UndefinedAgentEntityRoleId)
             {
                 brandingImagePaths.Add(mainREA.PhotoURL);
             }
