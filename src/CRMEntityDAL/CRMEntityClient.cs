@@ -190,12 +190,12 @@ namespace CRMEntityDAL
 					client.DefaultRequestHeaders.Accept.Add(new MediaTypeWithQualityHeaderValue("application/json"));
 					
 					// A missing or non-numeric smart link id is sent as 0.
-					if(!Int32.TryParse(smartLinkIdStr, out int parseInt))
+					if(!Int32.TryParse(smartLinkIdStr, out int smartLinkId))
 					{
-						parseInt = 0;
+						smartLinkId = 0;
 					}
 
-					StringContent dataContent = new StringContent(JsonConvert.SerializeObject(new GetMatchingTeamIdsRequest() { EntityRoleId = userEntityRoleId, SmartLinkId = parseInt, VipCodeStr = vipCode }), Encoding.UTF8, "application/json");
+					StringContent dataContent = new StringContent(JsonConvert.SerializeObject(new GetMatchingTeamIdsRequest() { EntityRoleId = userEntityRoleId, SmartLinkId = smartLinkId, VipCodeStr = vipCode }), Encoding.UTF8, "application/json");
 
 					HttpResponseMessage httpResponse = await client.PostAsync("GetMatchingTeamIds", dataContent);
 
@@ -231,31 +231,31 @@ namespace CRMEntityDAL
 		/// </summary>
 		public static async Task PopulateMatchingTeamIds(long userEntityRoleId, string smartLinkId, string vipCode, TELMELINAppViewModel telmelinAppViewModel)
 		{
-			GetMatchingTeamIdsResponse teamInfo = await CRMEntityClient.GetMatchingTeamIds(userEntityRoleId, smartLinkId, vipCode);
+			GetMatchingTeamIdsResponse matchingTeams = await CRMEntityClient.GetMatchingTeamIds(userEntityRoleId, smartLinkId, vipCode);
 
 			// Any positive ErrorCode, including 7001 and 7002, is read as a lookup failure before
 			// TeamIds is touched.
-			if (teamInfo.ErrorCode > 0)
+			if (matchingTeams.ErrorCode > 0)
 			{
 				telmelinAppViewModel.SignInErrorMessage = "Error retrieving your team. Please contact your Loan Officers or Real Estate Agent.";
 				return;
 			}
-			else if (teamInfo.TeamIds.Count == 0)
+			else if (matchingTeams.TeamIds.Count == 0)
 			{
 				telmelinAppViewModel.SignInErrorMessage = "It looks like you don't have a team. Please contact support.";
 				return;
 			}
-			else if (teamInfo.TeamIds.Count == 1)
+			else if (matchingTeams.TeamIds.Count == 1)
 			{
 				telmelinAppViewModel.MultipleTeamsFound = false;
-				telmelinAppViewModel.TeamIds = teamInfo.TeamIds;
+				telmelinAppViewModel.TeamIds = matchingTeams.TeamIds;
 				return;
 			}
-			else if (teamInfo.TeamIds.Count > 1)
+			else if (matchingTeams.TeamIds.Count > 1)
 			{
 				telmelinAppViewModel.SignInErrorMessage = "It looks like you have multiple teams. Please contact support.";
 				telmelinAppViewModel.MultipleTeamsFound = true;
-				telmelinAppViewModel.TeamIds = teamInfo.TeamIds;
+				telmelinAppViewModel.TeamIds = matchingTeams.TeamIds;
 				return;
 			}
 		}
@@ -418,11 +418,11 @@ namespace CRMEntityDAL
 
 			// On failure EntityRoleID is 0 and EntityRoleGuid is Guid.Empty, and these are logged
 			// as they are.
-			var props2 = new Dictionary<string, string>();
-			props2.Add("userAppGuid", telmelinAppViewModel.UserAppGUID.ToString());
-			props2.Add("EntityRoleId", result.EntityRoleID.ToString());
-			props2.Add("EntityRoleGUID", result.EntityRoleGuid.ToString());
-			Analytics.TrackEvent("CreateTELMELINUser", props2);
+			var eventProps = new Dictionary<string, string>();
+			eventProps.Add("userAppGuid", telmelinAppViewModel.UserAppGUID.ToString());
+			eventProps.Add("EntityRoleId", result.EntityRoleID.ToString());
+			eventProps.Add("EntityRoleGUID", result.EntityRoleGuid.ToString());
+			Analytics.TrackEvent("CreateTELMELINUser", eventProps);
 
 
 			return result;

@@ -317,14 +317,14 @@ namespace EvriTo
             }
             var eventName = "SessionRequestError";
 
-            var crashreport = new Dictionary<string, string>
+            var eventParams = new Dictionary<string, string>
                     {
                      {"userAppGuid", userId}, 
                     { "ErrorCode", error.ErrorCode.ToString() }, 
                     { "ErrorMessage", error.ErrorMessage }
                     };
 
-            Analytics.TrackEvent(eventName, crashreport);
+            Analytics.TrackEvent(eventName, eventParams);
             ConnectivityInsights.TrackEvents(userId, "SessionRequestError");
             // prevent weird crash...
             if (MainPage.GetType() != typeof(TELMELINWebAppPage))

@@ -28,7 +28,7 @@ namespace SmartLinksDAL
         /// </summary>
         static async Task<GetSmartLinkResponse> GetSmartLink(SmartLinkRequest request)
         {
-            GetSmartLinkResponse GetSmartLinkResponse = new GetSmartLinkResponse();
+            GetSmartLinkResponse smartLinkResponse = new GetSmartLinkResponse();
             using (var httpclient = new HttpClient())
             {
                 httpclient.BaseAddress = new Uri(Settings.SmartLinkAPI_URL);
@@ -43,15 +43,15 @@ namespace SmartLinksDAL
                 {
                     // A success body of "null" deserializes to null, which the caller dereferences
                     // without a check.
-                    GetSmartLinkResponse = JsonConvert.DeserializeObject<GetSmartLinkResponse>(await response.Content.ReadAsStringAsync());
+                    smartLinkResponse = JsonConvert.DeserializeObject<GetSmartLinkResponse>(await response.Content.ReadAsStringAsync());
                 }
                 else
                 {
-                    GetSmartLinkResponse = new GetSmartLinkResponse() { ErrorCode = 7002, ErrorMessage = "Server error:" + response.StatusCode };
+                    smartLinkResponse = new GetSmartLinkResponse() { ErrorCode = 7002, ErrorMessage = "Server error:" + response.StatusCode };
                 }
             }
 
-            return GetSmartLinkResponse;
+            return smartLinkResponse;
         }
 
         /// <summary>
@@ -63,16 +63,16 @@ namespace SmartLinksDAL
             telmelinAppViewModel.IsBusy = true;
             try
             {
-                long smartLinkID = 0;
+                long parsedSmartLinkId = 0;
                 // A null or empty id is allowed and sends 0, leaving the lookup to the alias; a
                 // non-numeric id is rejected before any request.
-                if (!string.IsNullOrEmpty(smartLinkId) && !long.TryParse(smartLinkId, out smartLinkID))
+                if (!string.IsNullOrEmpty(smartLinkId) && !long.TryParse(smartLinkId, out parsedSmartLinkId))
                 {
                     throw new Exception("invalid smartlink");
                 }
                 SmartLinkRequest request = new SmartLinkRequest()
                 {
-                    SmartLinkId = smartLinkID,
+                    SmartLinkId = parsedSmartLinkId,
                     Alias = alias
                 };
                 GetSmartLinkResponse smartLinkResponse = await GetSmartLink(request);

@@ -33,8 +33,8 @@ namespace VipCodesDAL
                 {
                     httpClient.BaseAddress = new Uri(Settings.VipCodeAPI_URL);
                     httpClient.DefaultRequestHeaders.Accept.Add(new MediaTypeWithQualityHeaderValue("application/json"));
-                    VipCodeRequest json = new VipCodeRequest() { VipCodeStr = vipCodeStr };
-                    StringContent stringContent = new StringContent(JsonConvert.SerializeObject(json), Encoding.UTF8, "application/json");
+                    VipCodeRequest request = new VipCodeRequest() { VipCodeStr = vipCodeStr };
+                    StringContent stringContent = new StringContent(JsonConvert.SerializeObject(request), Encoding.UTF8, "application/json");
                     var httpResponse = await httpClient.PostAsync("GetVipCode", stringContent);
                     if (httpResponse.IsSuccessStatusCode)
                     {
@@ -58,7 +58,7 @@ namespace VipCodesDAL
         /// </summary>
         public static async Task SetValuesFromVipCode(TELMELINAppViewModel telmelinAppViewModel)
         {
-            bool IsVipCodeValid = false;
+            bool isVipCodeValid = false;
             try
             {
 
@@ -121,7 +121,7 @@ namespace VipCodesDAL
 
                     // Set only after every field is assigned, so the activity log records valid
                     // only when the whole block completed.
-                    IsVipCodeValid = true;
+                    isVipCodeValid = true;
                     Analytics.TrackEvent("SetValuesFromVipCode Success", new Dictionary<string, string> { { "userAppGuid", telmelinAppViewModel.UserAppGUID.ToString() }, { "vipCodeStr", telmelinAppViewModel.VipCode } });
                 }
                 else
@@ -140,7 +140,7 @@ namespace VipCodesDAL
             try
             {
                 await AnalyticsClient<HS_VipCodeEnteredActivityRequest, HS_VipCodeEnteredActivityResponse>.LogActivity(new HS_VipCodeEnteredActivityRequest()
-                { ActivityTag = "HS_VipCodeEnteredActivity", SessionGuid = telmelinAppViewModel.SessionGuid, VipCodeStr = telmelinAppViewModel.VipCode , IsVipCodeValid = IsVipCodeValid
+                { ActivityTag = "HS_VipCodeEnteredActivity", SessionGuid = telmelinAppViewModel.SessionGuid, VipCodeStr = telmelinAppViewModel.VipCode , IsVipCodeValid = isVipCodeValid
                 }) ;
             }
             catch (Exception ex)

@@ -251,9 +251,9 @@ namespace EvriTo.Views
             }
             catch (Exception ex)
             {
-                Dictionary<string, string> params1 = new Dictionary<string, string> { { "userAppGuid", App.telmelinAppViewModel.UserAppGUID.ToString() } };
+                Dictionary<string, string> userAppGuidParams = new Dictionary<string, string> { { "userAppGuid", App.telmelinAppViewModel.UserAppGUID.ToString() } };
 
-                Crashes.TrackError(ex, params1);
+                Crashes.TrackError(ex, userAppGuidParams);
 
                 Application.Current.MainPage = new NavigationPage(new EvriTo.Views.SignInSignUpPage());
             }

@@ -22,10 +22,10 @@ namespace EvriTo.Views
         {
             try
             {
-                TELMELINMainPage telmeLinMainPage = Parent as TELMELINMainPage;
+                TELMELINMainPage mainPage = Parent as TELMELINMainPage;
                 // Closes the flyout before pushing, so Settings opens in the visible detail page.
-                telmeLinMainPage.IsPresented = false;
-                telmeLinMainPage.Detail.Navigation.PushAsync(new SettingsPage());
+                mainPage.IsPresented = false;
+                mainPage.Detail.Navigation.PushAsync(new SettingsPage());
             }
             catch (Exception ex)
             {

@@ -271,9 +271,9 @@ namespace EvriTo.Views
         private static void FlipHeaderColors()
         {
             // The selected and unselected header colours swap through a temporary variable.
-            var sltc = App.telmelinAppViewModel.Selected_TextColor;
+            var selectedTextColor = App.telmelinAppViewModel.Selected_TextColor;
             App.telmelinAppViewModel.Selected_TextColor = App.telmelinAppViewModel.NotSelected_TextColor;
-            App.telmelinAppViewModel.NotSelected_TextColor = sltc;
+            App.telmelinAppViewModel.NotSelected_TextColor = selectedTextColor;
         }
 
         private void LblSignIn_ForgotPassword_Tapped(object sender, EventArgs e)
@@ -500,10 +500,10 @@ namespace EvriTo.Views
                 App.telmelinAppViewModel.Email = App.telmelinAppViewModel.Email.Trim();
                 // Each repeated part starts with a character the part before it cannot take, so a
                 // failed match does not try every way of splitting the text.
-                string regexEmaiPatternl = "^\\w+(([!#$%&'*+\\-/=?^`{|}~]|\\.(?!\\.))+\\w+)*@\\w+([\\.-]\\w+)*\\.\\w{2,}$";
+                string emailPattern = "^\\w+(([!#$%&'*+\\-/=?^`{|}~]|\\.(?!\\.))+\\w+)*@\\w+([\\.-]\\w+)*\\.\\w{2,}$";
                 var email = App.telmelinAppViewModel.Email;
-                var emailRegEx1 = new System.Text.RegularExpressions.Regex(regexEmaiPatternl);
-                var matchResult = emailRegEx1.Match(email);
+                var emailRegEx = new System.Text.RegularExpressions.Regex(emailPattern);
+                var matchResult = emailRegEx.Match(email);
                 if (!matchResult.Success)
                 {
                     errorMessage += "Email is not valid, ";
