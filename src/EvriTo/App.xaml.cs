@@ -315,7 +315,6 @@ namespace EvriTo
                     userId = telmelinAppViewModel.UserAppGUID.ToString();
                 }
             }
-            var eventName = "SessionRequestError";
 
             var eventParams = new Dictionary<string, string>
                     {
@@ -324,7 +323,7 @@ namespace EvriTo
                     { "ErrorMessage", error.ErrorMessage }
                     };
 
-            Analytics.TrackEvent(eventName, eventParams);
+            Analytics.TrackEvent("SessionRequestError", eventParams);
             ConnectivityInsights.TrackEvents(userId, "SessionRequestError");
             // prevent weird crash...
             if (MainPage.GetType() != typeof(TELMELINWebAppPage))

@@ -379,9 +379,7 @@ namespace EvriTo.ViewModels
         /// </summary>
         public bool TeamIsSet() 
         {
-            var ret = !string.IsNullOrEmpty(LoanOfficerFirstName) && !string.IsNullOrEmpty(RealEstateAgentFirstName);
-
-            return ret;
+            return !string.IsNullOrEmpty(LoanOfficerFirstName) && !string.IsNullOrEmpty(RealEstateAgentFirstName);
         }
 
         /// <summary>
@@ -408,9 +406,7 @@ namespace EvriTo.ViewModels
         /// </summary>
         public override string ToString()
         {
-            string ret = JsonConvert.SerializeObject(this);
-
-            return ret;
+            return JsonConvert.SerializeObject(this);
         }
         #endregion
 

@@ -501,10 +501,8 @@ namespace EvriTo.Views
                 // Each repeated part starts with a character the part before it cannot take, so a
                 // failed match does not try every way of splitting the text.
                 string emailPattern = "^\\w+(([!#$%&'*+\\-/=?^`{|}~]|\\.(?!\\.))+\\w+)*@\\w+([\\.-]\\w+)*\\.\\w{2,}$";
-                var email = App.telmelinAppViewModel.Email;
                 var emailRegEx = new System.Text.RegularExpressions.Regex(emailPattern);
-                var matchResult = emailRegEx.Match(email);
-                if (!matchResult.Success)
+                if (!emailRegEx.IsMatch(App.telmelinAppViewModel.Email))
                 {
                     errorMessage += "Email is not valid, ";
                     isValid = false;
@@ -545,11 +543,10 @@ namespace EvriTo.Views
             }
             if (!String.IsNullOrEmpty(App.telmelinAppViewModel.Phone))
             {
-                var phonenumberjustdigits = App.telmelinAppViewModel.Phone;
                 // Only digits are counted, e.g. "(555) 123-4567" gives "5551234567", whose 10
                 // digits pass.
-                phonenumberjustdigits = new System.Text.RegularExpressions.Regex(@"[^0-9]").Replace(phonenumberjustdigits, "");
-                if (phonenumberjustdigits.Length < 10)
+                var phoneNumberDigits = new System.Text.RegularExpressions.Regex(@"[^0-9]").Replace(App.telmelinAppViewModel.Phone, "");
+                if (phoneNumberDigits.Length < 10)
                 {
                     errorMessage += "Phone should be 10 or more digits, ";
                     isValid = false;
